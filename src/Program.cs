@@ -14,7 +14,6 @@ namespace IxleNo
         [STAThread]
         static void Main()
         {
-            Application.SetHighDpiMode(HighDpiMode.SystemAware);
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
             using var f = new Form() { ShowInTaskbar = false, WindowState = FormWindowState.Minimized };
@@ -38,7 +37,7 @@ namespace IxleNo
             _trayIcon.Visible = false;
 
             // Dừng WebAPI khi thoát
-            _apiProcess?.Kill(true);
+            _apiProcess?.Kill();
         }
 
         private static ContextMenuStrip BuildContextMenu()
