@@ -22,7 +22,7 @@ namespace IxleNo
             // loop.
             _trayIcon = new NotifyIcon()
             {
-                Icon = new Icon("logo.ico"),
+                Icon = new Icon(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "logo.ico")),
                 Text = "Garrotia Solutions - Plugin Ký Văn Bản",
                 Visible = true,
                 ContextMenuStrip = BuildContextMenu()

@@ -28,6 +28,7 @@ public class TrayTest
     {
         string signer = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SignerApp");
         Exception error = null, missing = null;
+        Directory.SetCurrentDirectory(Path.GetTempPath()); // not the program's folder
         var ui = new Thread(() =>
         {
             try
